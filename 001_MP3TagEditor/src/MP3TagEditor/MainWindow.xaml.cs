@@ -123,9 +123,9 @@ namespace Mp3TagEditor
                     this._v2composer.Text = Helpers.AsText(t2.Composers);
                     this._v2copyright.Text = t2.Copyright;
                     this._v2disc.Text = (t2.Disc == 0) ? null : t2.Disc.ToString();
-                    this._v2encoded.Text = t2.EncodedBy;
+                    this._v2encoded.Text = ((TagLib.Id3v2.Tag)t2).GetTextAsString("TENC");
                     this._v2genre.Text = Helpers.AsText(t2.Genres);
-                    this._v2orgartist.Text = t2.OriginalArtist;
+                    this._v2orgartist.Text = ((TagLib.Id3v2.Tag)t2).GetTextAsString("TOPE");
                     this._v2publisher.Text = t2.Publisher;
                     this._v2title.Text = t2.Title;
                     this._v2track.Text = (t2.Track == 0) ? null : t2.Track.ToString();
@@ -541,8 +541,8 @@ namespace Mp3TagEditor
                             t2.Title = this._v2title.Text;
                             t2.Copyright = this._v2copyright.Text;
                             t2.Genres = Helpers.AsTextArray(this._v2genre.Text);
-                            t2.OriginalArtist = this._v2orgartist.Text;
-                            t2.EncodedBy = this._v2encoded.Text;
+                            ((TagLib.Id3v2.Tag)t2).SetTextFrame("TOPE", this._v2orgartist.Text);
+                            ((TagLib.Id3v2.Tag)t2).SetTextFrame("TENC", this._v2encoded.Text);
                             double albumgain, trackgain;
                             if (double.TryParse(this._v2albumgain.Text, out albumgain))
                                 t2.ReplayGainAlbumGain = albumgain;
