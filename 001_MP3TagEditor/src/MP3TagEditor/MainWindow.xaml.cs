@@ -27,7 +27,7 @@ namespace Mp3TagEditor
         private bool Isstarted = false;
         private string initaldirectory = null;
         private bool Isalbumartmodified = false;
-        private TagLib.Id3v2.AttachedPictureFrame copypic = null;
+        private TagLib.Id3v2.AttachmentFrame copypic = null;
 
         public MainWindow()
         {
@@ -350,7 +350,7 @@ namespace Mp3TagEditor
             if (o != null)
             {
                 ListBoxItem lbi = (ListBoxItem)o;
-                TagLib.Id3v2.AttachedPictureFrame art = (TagLib.Id3v2.AttachedPictureFrame)lbi.Tag;
+                TagLib.Id3v2.AttachmentFrame art = (TagLib.Id3v2.AttachmentFrame)lbi.Tag;
                 string desc = (string.IsNullOrEmpty(_Adesc.Text)) ? "cover" : this._Adesc.Text;
                 art.Description = desc;
                 lbi.Content = desc;
@@ -373,7 +373,7 @@ namespace Mp3TagEditor
             {
                 Isalbumartmodified = true;
                 ListBoxItem lbi = (ListBoxItem)o;
-                copypic = (TagLib.Id3v2.AttachedPictureFrame)lbi.Tag;
+                copypic = (TagLib.Id3v2.AttachmentFrame)lbi.Tag;
             }
 
 
@@ -385,7 +385,7 @@ namespace Mp3TagEditor
             if (copypic != null)
             {
                 Isalbumartmodified = true;
-                TagLib.Id3v2.AttachedPictureFrame pic = (TagLib.Id3v2.AttachedPictureFrame)copypic.Clone();
+                TagLib.Id3v2.AttachmentFrame pic = (TagLib.Id3v2.AttachmentFrame)copypic.Clone();
                 this._Acovers.Items.Add(new ListBoxItem() { Content = pic.Description, Tag = pic });
             }
         }
@@ -404,7 +404,7 @@ namespace Mp3TagEditor
                     {
                         Isalbumartmodified = true;
                         ListBoxItem lbi = (ListBoxItem)this._Acovers.SelectedItem;
-                        TagLib.Id3v2.AttachedPictureFrame art = (TagLib.Id3v2.AttachedPictureFrame)lbi.Tag;
+                        TagLib.Id3v2.AttachmentFrame art = (TagLib.Id3v2.AttachmentFrame)lbi.Tag;
                         art.Data = ByteVector.FromPath(file);
                         int index = this._Acovers.SelectedIndex;
                         this._Acovers.SelectedIndex = -1;
@@ -423,7 +423,7 @@ namespace Mp3TagEditor
             ListBoxItem lbi = (ListBoxItem)this._Acovers.SelectedItem;
             if (lbi != null)
             {
-                TagLib.Id3v2.AttachedPictureFrame art = (TagLib.Id3v2.AttachedPictureFrame)lbi.Tag;
+                TagLib.Id3v2.AttachmentFrame art = (TagLib.Id3v2.AttachmentFrame)lbi.Tag;
                 SaveFileDialog save = new SaveFileDialog();
                 save.Filter = "Image Cover(*.jpg)|*.jpg";
                 if (!string.IsNullOrEmpty(initaldirectory) && Directory.Exists(initaldirectory))
@@ -454,7 +454,7 @@ namespace Mp3TagEditor
             if (copypic != null)
             {
                 Isalbumartmodified = true;
-                TagLib.Id3v2.AttachedPictureFrame pic = (TagLib.Id3v2.AttachedPictureFrame)copypic.Clone();
+                TagLib.Id3v2.AttachmentFrame pic = (TagLib.Id3v2.AttachmentFrame)copypic.Clone();
                 this._Acovers.Items.Add(new ListBoxItem() { Content = pic.Description, Tag = pic });
             }
         }
@@ -569,6 +569,34 @@ namespace Mp3TagEditor
                                 t2.Year = 0;
 
                         }
+                        if (!Isstarted)
+                        {
+                            TagLib.Tag t = file.Tag;
+                            if (uint.TryParse(this._BItrack.Text, out trk))
+                                t.Track = trk;
+                            else
+                                t.Track = 0;
+                            if (uint.TryParse(this._BIdisc.Text, out dsc))
+                                t.Disc = dsc;
+                            else
+                                t.Disc = 0;
+                            if (uint.TryParse(this._BIbpm.Text, out bpm))
+                                t.BeatsPerMinute = bpm;
+                            else
+                                t.BeatsPerMinute = 0;
+                            t.Title = this._BItitle.Text;
+                            t.Artists = Helpers.AsTextArray(this._BIotherartists.Text);
+                            t.Album = this._BIalbum.Text;
+                            t.AlbumArtists = Helpers.AsTextArray(this._BIalbumartist.Text);
+                            if (uint.TryParse(this._BIyear.Text, out yr))
+                                t.Year = yr;
+                            else
+                                t.Year = 0;
+                            t.Genres = Helpers.AsTextArray(this._BIGenre.Text);
+                            t.Comment = this._BIcomment.Text;
+                            t.Composers = Helpers.AsTextArray(this._BIcomposer.Text);
+                            t.Publisher = this._BIpublisher.Text;
+                        }
                         int buffer = this._Acovers.Items.Count;
                         if (buffer > 0)
                         {
@@ -577,7 +605,7 @@ namespace Mp3TagEditor
                             foreach (object o in this._Acovers.Items)
                             {
                                 ListBoxItem lbi = (ListBoxItem)o;
-                                pictures[index] = (TagLib.Id3v2.AttachedPictureFrame)lbi.Tag;
+                                pictures[index] = (TagLib.Id3v2.AttachmentFrame)lbi.Tag;
                                 index++;
                             }
                             TagLib.Tag t2 = file.GetTag(TagTypes.Id3v2, true);
