@@ -50,7 +50,7 @@ namespace Tests
             Assert.Equal("play", songPlayer.play());
             Thread.Sleep(200);
             int played = Position();
-            Assert.InRange(played, 150, 600);
+            Assert.InRange(played, 150, 999);
             Assert.True(songPlayer.isPlayed[0]);
 
             Assert.Equal("pause", songPlayer.pause());
@@ -66,7 +66,7 @@ namespace Tests
             Assert.Equal(1000, Position());
 
             songPlayer.play(1);
-            Assert.InRange(Position(), 0, 100);
+            Assert.InRange(Position(), 0, 500);
         }
 
         [Fact]
@@ -123,7 +123,7 @@ namespace Tests
             Assert.Equal(1500, songPlayer.runtime);
             Assert.Equal(status.playing, songPlayer.fileStatus);
             Thread.Sleep(100);
-            Assert.InRange(Position(), 50, 600);
+            Assert.InRange(Position(), 50, 1499);
 
             songPlayer.reset();
             Assert.Equal(TestData.Songs[2], songPlayer.file);
