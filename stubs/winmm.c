@@ -1,7 +1,7 @@
 /* Stand-in for the Windows host's MCI (winmm.dll: mciSendString, mciGetErrorString),
  * so that CSMP_Library's player runs under Mono. It plays no sound: for each alias
- * that open names it keeps the file's real length (read with libsndfile), a position
- * that moves with the clock while playing, the volume and whether audio is on. */
+ * that open names it keeps the file's real length (read with libsndfile) and a position
+ * that moves with the clock while playing. */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -16,8 +16,6 @@ typedef struct device {
     long position;   /* milliseconds, at the last play, pause or seek */
     double started;  /* clock at the last play */
     int playing;
-    int audio;
-    int volume;
     struct device *next;
 } device;
 
@@ -62,8 +60,6 @@ static int open_device(const char *file, const char *alias)
     d = calloc(1, sizeof *d);
     snprintf(d->alias, sizeof d->alias, "%s", alias);
     d->length = info.samplerate > 0 ? (long)(info.frames * 1000 / info.samplerate) : 0;
-    d->audio = 1;
-    d->volume = 1000;
     d->next = devices;
     devices = d;
     return 0;
@@ -74,7 +70,7 @@ int mciSendString(const char *command, char *buffer, int size, void *callback)
     char verb[16], alias[64], file[4096], rest[64] = "";
     const char *end;
     device **link, *d;
-    long n;
+    long n = 0;
 
     (void)callback;
     if (strncmp(command, "open \"", 6) == 0) {
@@ -102,8 +98,6 @@ int mciSendString(const char *command, char *buffer, int size, void *callback)
         d->position = position(d);
         d->playing = 0;
     } else if (!strcmp(verb, "seek") && (!strcmp(rest, "to start") || sscanf(rest, "to %ld", &n) == 1)) {
-        if (!strcmp(rest, "to start"))
-            n = 0;
         if (n < 0 || n > d->length)
             return ERR_RANGE;
         d->position = n;
@@ -111,11 +105,10 @@ int mciSendString(const char *command, char *buffer, int size, void *callback)
     } else if (!strcmp(verb, "set") && (!strcmp(rest, "time format milliseconds") || !strcmp(rest, "seek exactly on"))) {
         /* milliseconds and exact seeks are all this stand-in knows */
     } else if (!strcmp(verb, "setaudio") && (!strcmp(rest, "off") || !strcmp(rest, "on"))) {
-        d->audio = !strcmp(rest, "on");
+        /* no sound is played, so there is nothing to turn off or on */
     } else if (!strcmp(verb, "setaudio") && sscanf(rest, "volume to %ld", &n) == 1) {
         if (n < 0 || n > 1000)
             return ERR_RANGE;
-        d->volume = (int)n;
     } else if (!strcmp(verb, "status") && buffer && (!strcmp(rest, "length") || !strcmp(rest, "position"))) {
         /* the callers' StringBuilder holds 16 characters, whatever size they pass */
         snprintf(buffer, size < 16 ? size : 16, "%ld", !strcmp(rest, "length") ? d->length : position(d));
@@ -128,6 +121,7 @@ int mciSendString(const char *command, char *buffer, int size, void *callback)
 int mciGetErrorString(int code, char *buffer, int size)
 {
     const char *text;
+    int known = 1;
 
     switch (code) {
     case ERR_COMMAND: text = "The command is not known."; break;
@@ -135,8 +129,8 @@ int mciGetErrorString(int code, char *buffer, int size)
     case ERR_ALREADY_OPEN: text = "A file is already open under this alias."; break;
     case ERR_NOT_AUDIO: text = "The file cannot be read as audio."; break;
     case ERR_RANGE: text = "The value is out of range."; break;
-    default: text = "Unknown error."; break;
+    default: text = "Unknown error."; known = 0; break;
     }
     snprintf(buffer, size, "%s", text);
-    return code == ERR_COMMAND || code == ERR_ALIAS || code == ERR_ALREADY_OPEN || code == ERR_NOT_AUDIO || code == ERR_RANGE;
+    return known;
 }

@@ -10,9 +10,11 @@ namespace Tests
     /// </summary>
     static class TestData
     {
+        private static readonly string Dir = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "data");
+
         public static string Path(string name)
         {
-            return System.IO.Path.Combine(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "data"), name);
+            return System.IO.Path.Combine(Dir, name);
         }
 
         public static string[] Songs = { Path("one.wav"), Path("it's.ogg"), Path("three.mp3") };
@@ -21,7 +23,7 @@ namespace Tests
         {
             string playlist = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "tests-playlist." + extension);
             if (extension == "wpl")
-                File.WriteAllText(playlist, File.ReadAllText(Path("playlist.wpl")).Replace("DATA_DIR", Path("").TrimEnd('/')));
+                File.WriteAllText(playlist, File.ReadAllText(Path("playlist.wpl")).Replace("DATA_DIR", Dir));
             else
                 File.WriteAllLines(playlist, Songs);
             return playlist;
