@@ -110,8 +110,7 @@ int mciSendString(const char *command, char *buffer, int size, void *callback)
         if (n < 0 || n > 1000)
             return ERR_RANGE;
     } else if (!strcmp(verb, "status") && buffer && (!strcmp(rest, "length") || !strcmp(rest, "position"))) {
-        /* the callers' StringBuilder holds 16 characters, whatever size they pass */
-        snprintf(buffer, size < 16 ? size : 16, "%ld", !strcmp(rest, "length") ? d->length : position(d));
+        snprintf(buffer, size, "%ld", !strcmp(rest, "length") ? d->length : position(d));
     } else {
         return ERR_COMMAND;
     }

@@ -22,5 +22,15 @@ namespace Tests
             Assert.Equal(TestData.Songs, File.ReadAllLines(m3u));
             Assert.Equal(TestData.Songs, converter.openM3U(m3u));
         }
+
+        [Fact]
+        public void WplPathsKeepTheirLeadingDotsAndLoseTheirXmlEscapes()
+        {
+            string wpl = Path.Combine(Path.GetTempPath(), "tests-relative.wpl");
+            File.WriteAllLines(wpl, new[] { "<media src=\"..\\Rock &amp; Roll.mp3\"/>", "<media src=\"..\\It&apos;s.mp3\"/>" });
+            converter.filelist = new List<string>();
+
+            Assert.Equal(new[] { @"..\Rock & Roll.mp3", @"..\It's.mp3" }, converter.openFile(wpl));
+        }
     }
 }

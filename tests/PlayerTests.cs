@@ -129,9 +129,25 @@ namespace Tests
             Assert.Equal(TestData.Songs[2], songPlayer.file);
             Assert.Equal("closeopenreset", songPlayer.reset());
             Assert.Equal(TestData.Songs[2], songPlayer.file);
+            Assert.Equal(2, songPlayer.objPlaying);
             Assert.Equal(status.stopped, songPlayer.fileStatus);
             Thread.Sleep(100);
             Assert.Equal(0, Position());
+
+            songPlayer.shuffled = true;
+            songPlayer.isPlayed[1] = false;
+            Assert.Equal("closeopenplayreset", songPlayer.reset());
+            Assert.Equal(TestData.Songs[1], songPlayer.file);
+            Assert.Equal("closeopenreset", songPlayer.reset());
+            Assert.Equal(1, songPlayer.objPlaying);
+        }
+
+        [Fact]
+        public void LengthAndPositionOfAClosedFileGiveTheErrorCode()
+        {
+            APIHandler.closeFile();
+            Assert.NotEqual("0", APIHandler.calcLen()[0]);
+            Assert.NotEqual("0", APIHandler.getCurPos()[0]);
         }
 
         [Fact]

@@ -170,7 +170,16 @@ namespace Mp3TagEditor
                     isfile = item;
                     if (string.Equals(System.IO.Path.GetExtension(isfile), ".mp3", StringComparison.OrdinalIgnoreCase))
                     {
-                        ReadFile(isfile);
+                        try
+                        {
+                            ReadFile(isfile);
+                        }
+                        catch (Exception ex)
+                        {
+                            Reset();
+                            System.Media.SystemSounds.Exclamation.Play();
+                            System.Windows.MessageBox.Show(ex.Message.ToString());
+                        }
                         return;
                     }
                     else
@@ -256,6 +265,7 @@ namespace Mp3TagEditor
                 }
                 catch (Exception ex)
                 {
+                    Reset();
                     System.Media.SystemSounds.Exclamation.Play();
                     System.Windows.MessageBox.Show(ex.Message.ToString());
                 }
@@ -329,7 +339,7 @@ namespace Mp3TagEditor
                     this._v2included.IsChecked = true;
                     TagLib.Picture pic = new TagLib.Picture(file);
                     TagLib.Id3v2.AttachedPictureFrame art = new TagLib.Id3v2.AttachedPictureFrame(pic);
-                    art.MimeType = "image/jpeg";
+                    art.MimeType = pic.MimeType;
                     art.Type = TagLib.PictureType.FrontCover;
                     art.Description = "cover";
                     this._Acovers.Items.Add(new ListBoxItem() { Content = art.Description, Tag = art });
@@ -406,6 +416,7 @@ namespace Mp3TagEditor
                         ListBoxItem lbi = (ListBoxItem)this._Acovers.SelectedItem;
                         TagLib.Id3v2.AttachmentFrame art = (TagLib.Id3v2.AttachmentFrame)lbi.Tag;
                         art.Data = ByteVector.FromPath(file);
+                        art.MimeType = TagLib.Picture.GetMimeFromExtension(file);
                         int index = this._Acovers.SelectedIndex;
                         this._Acovers.SelectedIndex = -1;
                         this._Acovers.SelectedIndex = index;

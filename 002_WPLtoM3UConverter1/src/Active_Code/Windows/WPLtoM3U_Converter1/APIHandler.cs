@@ -110,13 +110,14 @@ namespace CSMP_Library
             String[] returnArr = new String[2];
             int retVal;//0 if success
             UInt64 missingLength = 0;
-            StringBuilder performanceStatus = new StringBuilder();
+            StringBuilder performanceStatus = new StringBuilder(128);
 
             command = "status MediaFile length";
             retVal = mciSendString(command, performanceStatus, 128, IntPtr.Zero);
 
             returnArr[0] = retVal.ToString();
-            missingLength = Convert.ToUInt64(performanceStatus.ToString());
+            if (retVal == 0)
+                missingLength = Convert.ToUInt64(performanceStatus.ToString());
             returnArr[1] = missingLength.ToString();
             return returnArr;
         }
@@ -126,13 +127,14 @@ namespace CSMP_Library
             String[] returnArr = new String[2];
             int retVal;//0 if success
             UInt64 missingLength = 0;
-            StringBuilder performanceStatus = new StringBuilder();
+            StringBuilder performanceStatus = new StringBuilder(128);
 
             command = "status MediaFile position";
             retVal = mciSendString(command, performanceStatus, 128, IntPtr.Zero);
 
             returnArr[0] = retVal.ToString();
-            missingLength = Convert.ToUInt64(performanceStatus.ToString());
+            if (retVal == 0)
+                missingLength = Convert.ToUInt64(performanceStatus.ToString());
             returnArr[1] = missingLength.ToString();
             return returnArr;
         }

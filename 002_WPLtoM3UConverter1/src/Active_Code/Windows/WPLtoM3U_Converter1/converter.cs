@@ -62,10 +62,9 @@ namespace WPLtoM3U_Converter1
             FilePath = FilePath.TrimEnd('\0');
             FilePath = FilePath.TrimEnd('.');
             FilePath = FilePath.TrimStart('\0');
-            FilePath = FilePath.TrimStart('.');
-            if (FilePath.Contains("&apos;"))
+            if (FilePath.Contains("&"))
             {
-                FilePath = FilePath.Replace("&apos;", "\'");
+                FilePath = System.Net.WebUtility.HtmlDecode(FilePath);
             }
             return FilePath;
         }

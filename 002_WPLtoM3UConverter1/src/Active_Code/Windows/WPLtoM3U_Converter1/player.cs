@@ -410,11 +410,10 @@ namespace CSMP_Library
 
         public string reset()
         {
-            if (objPlaying + 1 != songList.Count)
+            if (shuffled || objPlaying + 1 != songList.Count)
             {
                 if (getNextFile() == "allplayed")
                 {
-                    objPlaying--;
                     _close();
                     open(file);
                     fileStatus = status.stopped; //status.stop is set without initialising the song, subsequent efecects on event call.
@@ -435,7 +434,6 @@ namespace CSMP_Library
             }
             else
             {
-                objPlaying--;
                 _close();
                 open(file);
                 fileStatus = status.stopped; //status.stop is set without initialising the song, subsequent efecects on event call.
@@ -632,7 +630,7 @@ namespace CSMP_Library
 
             ret = new string(temp2);
 
-            ret = converter.stringEditor(ret);
+            ret = converter.stringEditor(ret).TrimStart('.');
             ret = converter.ReverseString(ret);
             return ret;
         }
