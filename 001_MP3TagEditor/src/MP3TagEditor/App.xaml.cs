@@ -95,10 +95,9 @@ namespace Mp3TagEditor
         /// </summary>
         public static BitmapSource ToImage( this TagLib.IPicture ipic)
         {
-            Image image = null;
             using( var stream = new MemoryStream( ipic.Data.Data ) )
             {
-                image = Image.FromStream( stream );
+                Image image = Image.FromStream( stream );
                 return AsBitmapSource( (Bitmap) image);
             }        
         }

@@ -25,7 +25,7 @@ namespace Mp3TagEditor
     {
         private string filepath = null;
         private bool Isstarted = false;
-        private string initaldirectory = null;
+        private string initialdirectory = null;
         private bool Isalbumartmodified = false;
         private TagLib.Id3v2.AttachmentFrame copypic = null;
 
@@ -70,8 +70,7 @@ namespace Mp3TagEditor
             this._fileInput.Content = file;
             using (TagLib.File f = TagLib.File.Create(file))
             {
-                TagLib.Tag t = null;
-                t = f.Tag;
+                TagLib.Tag t = f.Tag;
                 this._BItrack.Text = (t.Track == 0) ? null : t.Track.ToString();
                 this._BIdisc.Text = (t.Disc == 0) ? null : t.Disc.ToString();
                 this._BIbpm.Text = (t.BeatsPerMinute == 0) ? null : t.BeatsPerMinute.ToString();
@@ -133,8 +132,8 @@ namespace Mp3TagEditor
                     string albumgain2 = t2.ReplayGainAlbumGain.ToString();
                     trackgain2 = (trackgain2 == "NaN" || trackgain2 == "0") ? null : trackgain2;
                     albumgain2 = (albumgain2 == "NaN" || albumgain2 == "0") ? null : albumgain2;
-                    this._v2albumgain.Text = (albumgain2 == "NaN" || albumgain2 == "0") ? null : albumgain2;
-                    this._v2trackgain.Text = (trackgain2 == "NaN" || trackgain2 == "0") ? null : trackgain2;
+                    this._v2albumgain.Text = albumgain2;
+                    this._v2trackgain.Text = trackgain2;
                     this._v2year.Text = (t2.Year == 0) ? null : t2.Year.ToString();
 
                 }
@@ -164,15 +163,13 @@ namespace Mp3TagEditor
             foreach (var item in droppedFileList)
             {
                 FileAttributes fa = System.IO.File.GetAttributes(item);
-                string isfile = "";
                 if ((fa & FileAttributes.Directory) != FileAttributes.Directory)
                 {
-                    isfile = item;
-                    if (string.Equals(System.IO.Path.GetExtension(isfile), ".mp3", StringComparison.OrdinalIgnoreCase))
+                    if (string.Equals(System.IO.Path.GetExtension(item), ".mp3", StringComparison.OrdinalIgnoreCase))
                     {
                         try
                         {
-                            ReadFile(isfile);
+                            ReadFile(item);
                         }
                         catch (Exception ex)
                         {
@@ -254,8 +251,8 @@ namespace Mp3TagEditor
         {
             OpenFileDialog open = new OpenFileDialog();
             open.Filter = "Mp3 files(*.mp3)|*.mp3";
-            if (!string.IsNullOrEmpty(initaldirectory) && Directory.Exists(initaldirectory))
-                open.InitialDirectory = initaldirectory;
+            if (!string.IsNullOrEmpty(initialdirectory) && Directory.Exists(initialdirectory))
+                open.InitialDirectory = initialdirectory;
             if (open.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 string file = open.FileName;
@@ -437,8 +434,8 @@ namespace Mp3TagEditor
                 TagLib.Id3v2.AttachmentFrame art = (TagLib.Id3v2.AttachmentFrame)lbi.Tag;
                 SaveFileDialog save = new SaveFileDialog();
                 save.Filter = "Image Cover(*.jpg)|*.jpg";
-                if (!string.IsNullOrEmpty(initaldirectory) && Directory.Exists(initaldirectory))
-                    save.InitialDirectory = initaldirectory;
+                if (!string.IsNullOrEmpty(initialdirectory) && Directory.Exists(initialdirectory))
+                    save.InitialDirectory = initialdirectory;
                 if (save.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     try
@@ -446,8 +443,7 @@ namespace Mp3TagEditor
                         string file = save.FileName;
                         using (MemoryStream stream = new MemoryStream(art.Data.Data))
                         {
-                            System.Drawing.Image image = null;
-                            image = System.Drawing.Image.FromStream(stream);
+                            System.Drawing.Image image = System.Drawing.Image.FromStream(stream);
                             image.Save(file);
                             System.Media.SystemSounds.Beep.Play();
                         }
@@ -608,10 +604,10 @@ namespace Mp3TagEditor
                             t.Composers = Helpers.AsTextArray(this._BIcomposer.Text);
                             t.Publisher = this._BIpublisher.Text;
                         }
-                        int buffer = this._Acovers.Items.Count;
-                        if (buffer > 0)
+                        int picturecount = this._Acovers.Items.Count;
+                        if (picturecount > 0)
                         {
-                            TagLib.IPicture[] pictures = new TagLib.IPicture[buffer];
+                            TagLib.IPicture[] pictures = new TagLib.IPicture[picturecount];
                             int index = 0;
                             foreach (object o in this._Acovers.Items)
                             {
