@@ -29,7 +29,7 @@ namespace CSMP_Library
             if (param == 1)
             {
                 command = "seek MediaFile to start";
-                int ret = mciSendString(command, null, 0, IntPtr.Zero);
+                mciSendString(command, null, 0, IntPtr.Zero);
             }
 
             command = "play MediaFile";
@@ -109,16 +109,16 @@ namespace CSMP_Library
         {
             String[] returnArr = new String[2];
             int retVal;//0 if success
-            UInt64 missingLength = 0;
-            StringBuilder performanceStatus = new StringBuilder(128);
+            UInt64 length = 0;
+            StringBuilder statusText = new StringBuilder(128);
 
             command = "status MediaFile length";
-            retVal = mciSendString(command, performanceStatus, 128, IntPtr.Zero);
+            retVal = mciSendString(command, statusText, statusText.Capacity, IntPtr.Zero);
 
             returnArr[0] = retVal.ToString();
             if (retVal == 0)
-                missingLength = Convert.ToUInt64(performanceStatus.ToString());
-            returnArr[1] = missingLength.ToString();
+                length = Convert.ToUInt64(statusText.ToString());
+            returnArr[1] = length.ToString();
             return returnArr;
         }
 
@@ -126,16 +126,16 @@ namespace CSMP_Library
         {
             String[] returnArr = new String[2];
             int retVal;//0 if success
-            UInt64 missingLength = 0;
-            StringBuilder performanceStatus = new StringBuilder(128);
+            UInt64 position = 0;
+            StringBuilder statusText = new StringBuilder(128);
 
             command = "status MediaFile position";
-            retVal = mciSendString(command, performanceStatus, 128, IntPtr.Zero);
+            retVal = mciSendString(command, statusText, statusText.Capacity, IntPtr.Zero);
 
             returnArr[0] = retVal.ToString();
             if (retVal == 0)
-                missingLength = Convert.ToUInt64(performanceStatus.ToString());
-            returnArr[1] = missingLength.ToString();
+                position = Convert.ToUInt64(statusText.ToString());
+            returnArr[1] = position.ToString();
             return returnArr;
         }
 
@@ -143,7 +143,7 @@ namespace CSMP_Library
         {
             String stringError;
             StringBuilder errorMessage = new StringBuilder(256);
-            mciGetErrorString(errorCode, errorMessage, 256);
+            mciGetErrorString(errorCode, errorMessage, errorMessage.Capacity);
             stringError = errorMessage.ToString();
             MessageBox.Show("Error Code: " + errorCode + "\n" + stringError, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
