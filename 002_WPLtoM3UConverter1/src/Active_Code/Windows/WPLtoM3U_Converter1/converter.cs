@@ -114,8 +114,7 @@ namespace WPLtoM3U_Converter1
 
             int count = 0, j = 0;
             char[] tempChar = tempLineStore.ToCharArray();
-            char[] tempString = new char[Math.Max(tmpStringLength, 0)];
-            char[] tempStringStore = new char[100];
+            char[] tempString = new char[tmpStringLength];
             string tmpchar;
             for (int i = 0; i < tmpStringLength; i++)
             {
@@ -166,7 +165,7 @@ namespace WPLtoM3U_Converter1
 
         public static List<string> openFile(string Playlist)
         {
-            List<string> files = new List<string>();
+            List<string> files;
             using (StreamReader sr = new System.IO.StreamReader(Playlist))
             {
                 files = processFile(sr);
@@ -177,7 +176,7 @@ namespace WPLtoM3U_Converter1
 
         public static List<string> openM3U(string Playlist)
         {
-            List<string> files = new List<string>();
+            List<string> files;
             using (StreamReader sr = new System.IO.StreamReader(Playlist))
             {
                 files = processM3U(sr);

@@ -52,8 +52,7 @@ namespace CSMP_Library
 
         public string open(string file)
         {
-            int[] retVals = new int[3];
-            retVals = APIHandler.openFile(file);
+            int[] retVals = APIHandler.openFile(file);
             try
             {
                 if (retVals[0] == 0)
@@ -105,8 +104,7 @@ namespace CSMP_Library
         public string CalcLength()
         {
 
-            String[] retVals = new String[2];
-            retVals = APIHandler.calcLen();
+            String[] retVals = APIHandler.calcLen();
 
             try
             {
@@ -134,9 +132,8 @@ namespace CSMP_Library
 
         public string getFileExtension(string file)
         {
-            string extention = null;
-            extention = file.Substring(file.LastIndexOf('.') + 1, file.Length - file.LastIndexOf('.') - 1);
-            return extention;
+            string extension = file.Substring(file.LastIndexOf('.') + 1, file.Length - file.LastIndexOf('.') - 1);
+            return extension;
         }
 
         public string checkOpenFile(string file)
@@ -179,7 +176,7 @@ namespace CSMP_Library
                     isPlayed.Clear();
                     if (songList != null)
                     {
-                        file = (String)songList[0];
+                        file = songList[0];
                         foreach (String temp in songList)
                         {
                             isPlayed.Add(false);
@@ -197,7 +194,7 @@ namespace CSMP_Library
                     isPlayed.Clear();
                     if (songList != null)
                     {
-                        file = (String)songList[0];
+                        file = songList[0];
                         foreach (String temp in songList)
                         {
                             isPlayed.Add(false);
@@ -535,7 +532,7 @@ namespace CSMP_Library
             }
             else if (vol >= 0 && vol <= 1000 && muted == true)
                 retVal = APIHandler.unmuteFile(vol);
-            else retVal = 261 + 16;
+            else retVal = 277;
             try
             {
                 if (retVal == 0)
@@ -567,8 +564,7 @@ namespace CSMP_Library
         public string getPos()
         {
 
-            String[] retVals = new String[2];
-            retVals = APIHandler.getCurPos();
+            String[] retVals = APIHandler.getCurPos();
 
             try
             {
@@ -598,7 +594,6 @@ namespace CSMP_Library
         {
             string file_temp = file;
             char[] reverse_path;
-            char[] temp = new char[100];
             char[] temp2 = new char[file_temp.Length];
 
             string ret;
